@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class RecenterCb :MenuCallback {
+	public GameObject headRef;
+	public GameObject recenterPrefa;
+	public override void ReceiveMenuCallback (params string[] info){
+		if (headRef != null) {
+			Debug.Log("headRef");
+			// Skips spawning while a child named "Recenter" exists; the instance's own name must
+			// match for this to hold.
+			if(headRef.transform.FindChild ("Recenter")==null){
+				Debug.Log ("Recenter != null");
+				GameObject rc=GameObject.Instantiate(recenterPrefa) as GameObject;
+				Debug.Log ("rc");
+				rc.transform.parent=headRef.transform;
+				// Placed 12 units in front of the head so the countdown follows the view.
+				rc.transform.localPosition=new Vector3(0,0,12);
+				rc.transform.localRotation=Quaternion.Euler(0,0,0);		
+			}		
+		}
+	}
+}
