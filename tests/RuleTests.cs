@@ -1,0 +1,47 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The rules that the jobs rest on, run in this process one at a time (the scripts' state is static).</summary>
+public class RuleTests
+{
+	static Material Eye<T>(bool isLeft, Action<T, bool, Material> set) where T : MonoBehaviour, new()
+	{
+		var eye = new GameObject("eye");
+		eye.AddComponent<Camera>();
+		var material = new Material();
+		set(eye.AddComponent<T>(), isLeft, material);
+		return material;
+	}
+
+	static Vector4 Value(Material material, string name)
+	{
+		return (Vector4)material.values[name];
+	}
+
+	[Fact]
+	public void EyeLensesComputeTheirProjectionOnceAndSendTheCoefficientsEachFrame()
+	{
+		Engine.LoadScene(() => { });
+		var left = Eye<CDistortion>(true, (d, l, m) => { d.isLeft = l; d.tmaterial = m; });
+		var right = Eye<CDistortion>(false, (d, l, m) => { d.isLeft = l; d.tmaterial = m; });
+		var leftOwn = Eye<CDistortionLeft>(true, (d, l, m) => { d.isLeft = l; d.tmaterial = m; });
+		Engine.Frame();
+		foreach (var (material, x) in new[] { (left, -0.4106), (right, -0.5894), (leftOwn, -0.4106) })
+		{
+			var projection = Value(material, "_Projection");
+			Assert.Equal(new[] { 0.5377, 0.4674, x, -0.5 }, new double[] { projection.x, projection.y, projection.z, projection.w }.Select(v => Math.Round(v, 4)));
+		}
+		var k1 = CDistortion.k1;
+		CDistortion.setKValue(0.2f, true);
+		Engine.Frame();
+		CDistortion.setKValue(k1, true);
+		Assert.Equal(0.2f, Value(left, "_Distortion").x);
+		Assert.Equal(CDistortion.k2, Value(left, "_Distortion").y);
+		Assert.Equal(-0.4106, Math.Round(Value(left, "_Projection").z, 4));
+		Assert.Equal(CDistortionLeft.k1, Value(leftOwn, "_Distortion").x);
+		Assert.Same(left, Engine.Roots().First().GetComponent<Camera>().targetTexture.drawnWith);
+	}
+}
