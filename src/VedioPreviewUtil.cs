@@ -150,8 +150,8 @@ public class VedioPreviewUtil{
 		}
 		vedioIcons [curIndex].SetActive (true);
 		// The icon just past the window's right edge is hidden.
-		if (vedioIcons.Length > curIndex + max_icon_num+1 ) {
-			vedioIcons[curIndex+max_icon_num+1].SetActive(false);
+		if (vedioIcons.Length > curIndex + max_icon_num ) {
+			vedioIcons[curIndex+max_icon_num].SetActive(false);
 		}
 		for(int i=0;i<vedioIcons.Length;i++){
 			if(vedioIcons[i] == null)continue;
@@ -172,7 +172,7 @@ public class VedioPreviewUtil{
 		}
 		curIndex=curIndex+1;
 		// Stepping forward stops once the window would reach past the last icon.
-		if (curIndex+max_icon_num >= vedioIcons.Length ) {
+		if (curIndex+max_icon_num > vedioIcons.Length ) {
 			curIndex=curIndex-1;	
 			return;
 		}
@@ -180,8 +180,8 @@ public class VedioPreviewUtil{
 			vedioIcons[curIndex-1].SetActive(false);
 						
 		}
-		if(vedioIcons.Length>curIndex+max_icon_num && vedioIcons[curIndex-1] != null){
-			vedioIcons[curIndex+max_icon_num].SetActive(true);	
+		if(vedioIcons.Length>curIndex+max_icon_num-1 && vedioIcons[curIndex-1] != null){
+			vedioIcons[curIndex+max_icon_num-1].SetActive(true);	
 		}
 		for(int i=0;i<vedioIcons.Length;i++){
 			if(vedioIcons[i] == null)continue;
@@ -193,7 +193,7 @@ public class VedioPreviewUtil{
 
 	/// <summary>
 	/// Scrolls left continuously until the last icon reaches endPosx; icons passing startPosx are
-	/// hidden and set curIndex.
+	/// hidden, and curIndex becomes the icon after the last of them.
 	/// </summary>
 	public static void moveLeft(float timeSpan){
 		if (vedioIcons [vedioIcons.Length - 1].transform.position.x <= endPosx) {
@@ -206,7 +206,7 @@ public class VedioPreviewUtil{
 			temp.transform.Translate(-temp.transform.FindChild("pvIcon").gameObject.transform.lossyScale.x*moveSpeed*timeSpan,0,0);
 
 						if(temp.transform.position.x < startPosx){
-							curIndex=i;
+							curIndex=i+1;
 							vedioIcons[i].SetActive(false);
 						}else if(temp.transform.position.x<= endPosx){
 							vedioIcons[i].SetActive(true);

@@ -7,6 +7,19 @@ using Xunit;
 /// <summary>The rules that the jobs rest on, run in this process one at a time (the scripts' state is static).</summary>
 public class RuleTests
 {
+	static readonly FieldInfo Icons = typeof(VedioPreviewUtil).GetField("vedioIcons", BindingFlags.NonPublic | BindingFlags.Static);
+
+	/// <summary>A fresh scene over a folder of that many videos, after its first frame; returns the row.</summary>
+	static GameObject[] StartScene(int videos)
+	{
+		Environment.SetEnvironmentVariable("EXTERNAL_STORAGE", JobTests.Folder(Enumerable.Range(1, videos).Select(i => "Video " + i).ToArray()));
+		Icons.SetValue(null, null);
+		typeof(VedioPreviewUtil).GetField("curIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+		Engine.LoadScene(Scene.Build);
+		Engine.Frame();
+		return (GameObject[])Icons.GetValue(null);
+	}
+
 	static Material Eye<T>(bool isLeft, Action<T, bool, Material> set) where T : MonoBehaviour, new()
 	{
 		var eye = new GameObject("eye");
@@ -43,5 +56,37 @@ public class RuleTests
 		Assert.Equal(-0.4106, Math.Round(Value(left, "_Projection").z, 4));
 		Assert.Equal(CDistortionLeft.k1, Value(leftOwn, "_Distortion").x);
 		Assert.Same(left, Engine.Roots().First().GetComponent<Camera>().targetTexture.drawnWith);
+	}
+
+	[Fact]
+	public void RowShowsExactlyTheIconsInsideItsWindowAfterEachStepAndScroll()
+	{
+		var icons = StartScene(5);
+		float start = icons[0].transform.position.x, end = icons[2].transform.position.x;
+		void Check()
+		{
+			foreach (var icon in icons)
+			{
+				var x = icon.transform.position.x;
+				Assert.Equal(x >= start - 0.001f && x <= end + 0.001f, icon.activeSelf);
+			}
+		}
+		VedioPreviewUtil.nextIconMove();
+		Check();
+		VedioPreviewUtil.nextIconMove();
+		Check();
+		Assert.True(icons[4].activeSelf);
+		VedioPreviewUtil.nextIconMove();
+		Check();
+		VedioPreviewUtil.preIconMove();
+		Check();
+		VedioPreviewUtil.preIconMove();
+		Check();
+		// One icon spacing (1.3 widths at 3 widths a second) a call: scrolled to the row's end, three show.
+		for (int i = 0; i < 3; i++) VedioPreviewUtil.moveLeft(1.3f / 3);
+		Assert.Equal(3, icons.Count(icon => icon.activeSelf));
+		Check();
+		VedioPreviewUtil.fadeOut();
+		Assert.All(icons, icon => Assert.False(icon.activeSelf));
 	}
 }
