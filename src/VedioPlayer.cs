@@ -129,6 +129,13 @@ public class VedioPlayer{
 		return isPlay;
 	}
 
+	public int getDuration(){
+		if (nativePlayer != null) {
+			return nativePlayer.CallStatic<int>("getDuration");
+		}
+		return 0;
+	}
+
 	public void setVolume(float percent){
 		if (nativePlayer != null) {
 			nativePlayer.CallStatic("setVolume",percent);

@@ -132,6 +132,9 @@ public class VedioPreviewUtil{
 						vedioSel.SetActive (true);
 				}
 		isOnShow=true;
+		if (cinemaRef) {
+			cinemaRef.GetComponent<RectLightEffect>().setLightUp();
+		}
 	}
 	
 	public static void preIconMove(){
@@ -299,6 +302,9 @@ public class VedioPreviewUtil{
 		}
 	}
 	public static int getCurDuration(){
+		if (curPlayer != null) {
+			return curPlayer.getDuration();
+		}
 		return 0;
 	}
 

@@ -93,6 +93,7 @@ public class JobTests
 		Assert.Empty(Lines(shows[1], "pvIcon"));
 		Assert.Contains("ambientValue=0}", shows[1]);
 		Assert.Equal(3, Lines(shows[2], "pvIcon").Length);
+		Assert.Contains("ambientValue=1}", shows[2]);
 	}
 
 	[Fact]

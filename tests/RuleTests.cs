@@ -89,4 +89,13 @@ public class RuleTests
 		VedioPreviewUtil.fadeOut();
 		Assert.All(icons, icon => Assert.False(icon.activeSelf));
 	}
+
+	[Fact]
+	public void CurrentDurationIsThatOfThePlayingVideo()
+	{
+		var icons = StartScene(1);
+		icons[0].transform.FindChild("pvIcon").gameObject.SendMessage("setToSelectedStatu");
+		for (int i = 0; i < 100; i++) Engine.Frame();
+		Assert.Equal(1000, VedioPreviewUtil.getCurDuration());
+	}
 }
