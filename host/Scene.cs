@@ -21,11 +21,6 @@ public static class Scene
 		return bar.AddComponent<T>();
 	}
 
-	static Material Lens(string name)
-	{
-		return new Material { name = name };
-	}
-
 	/// <summary>Registers the assets, then builds the scene.</summary>
 	public static void Build()
 	{
@@ -68,13 +63,13 @@ public static class Scene
 		left.AddComponent<Camera>();
 		var leftLens = left.AddComponent<CDistortionLeft>();
 		leftLens.isLeft = true;
-		leftLens.tmaterial = Lens("LeftEye lens");
+		leftLens.tmaterial = new Material { name = "LeftEye lens" };
 		var right = Make("RightEye", head.transform, 0.032f, 0, 0);
 		right.AddComponent<Camera>();
-		right.AddComponent<CDistortion>().tmaterial = Lens("RightEye lens");
+		right.AddComponent<CDistortion>().tmaterial = new Material { name = "RightEye lens" };
 		var monitor = Make("monitor");
 		monitor.AddComponent<Camera>();
-		monitor.AddComponent<Distortion>().mat = Lens("monitor lens");
+		monitor.AddComponent<Distortion>().mat = new Material { name = "monitor lens" };
 		var fpsText = Make("fps", null, 0, 6, 12);
 		fpsText.AddComponent<Text>();
 		fpsText.AddComponent<fps>();

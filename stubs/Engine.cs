@@ -36,7 +36,7 @@ namespace UnityEngine
 			foreach (Component c in map.Values.OfType<Component>())
 				for (var t = c.GetType(); t != typeof(object); t = t.BaseType)
 					foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-						if (f.FieldType.IsClass && f.GetValue(c) is object v && map.TryGetValue(v, out var own) && f.Name != "gameObject")
+						if (f.FieldType.IsClass && f.GetValue(c) is object v && map.TryGetValue(v, out var own))
 							f.SetValue(c, own);
 			Engine.roots.Add(copy);
 			Engine.Wake(copy);

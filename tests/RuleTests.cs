@@ -20,13 +20,15 @@ public class RuleTests
 		return (GameObject[])Icons.GetValue(null);
 	}
 
-	static Material Eye<T>(bool isLeft, Action<T, bool, Material> set) where T : MonoBehaviour, new()
+	/// <summary>A camera with the lens effect T (CDistortion or CDistortionLeft); returns its material.</summary>
+	static Material Eye<T>(bool isLeft) where T : MonoBehaviour, new()
 	{
 		var eye = new GameObject("eye");
 		eye.AddComponent<Camera>();
-		var material = new Material();
-		set(eye.AddComponent<T>(), isLeft, material);
-		return material;
+		dynamic lens = eye.AddComponent<T>();
+		lens.isLeft = isLeft;
+		lens.tmaterial = new Material();
+		return lens.tmaterial;
 	}
 
 	static Vector4 Value(Material material, string name)
@@ -38,9 +40,7 @@ public class RuleTests
 	public void EyeLensesComputeTheirProjectionOnceAndSendTheCoefficientsEachFrame()
 	{
 		Engine.LoadScene(() => { });
-		var left = Eye<CDistortion>(true, (d, l, m) => { d.isLeft = l; d.tmaterial = m; });
-		var right = Eye<CDistortion>(false, (d, l, m) => { d.isLeft = l; d.tmaterial = m; });
-		var leftOwn = Eye<CDistortionLeft>(true, (d, l, m) => { d.isLeft = l; d.tmaterial = m; });
+		Material left = Eye<CDistortion>(true), right = Eye<CDistortion>(false), leftOwn = Eye<CDistortionLeft>(true);
 		Engine.Frame();
 		foreach (var (material, x) in new[] { (left, -0.4106), (right, -0.5894), (leftOwn, -0.4106) })
 		{
