@@ -115,13 +115,7 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value = null)
 		{
 			var found = false;
-			foreach (var b in GetComponents<MonoBehaviour>())
-			{
-				var m = Engine.Message(b.GetType(), methodName);
-				if (m == null) continue;
-				found = true;
-				Engine.Call(b, m, m.GetParameters().Length == 0 ? null : new[] { value });
-			}
+			foreach (var b in GetComponents<MonoBehaviour>()) found |= Engine.Send(b, methodName, value);
 			if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
@@ -262,16 +256,14 @@ namespace UnityEngine
 			return m;
 		}
 
-		internal static void Call(MonoBehaviour b, MethodInfo m, object[] args)
-		{
-			try { m.Invoke(b, args); }
-			catch (TargetInvocationException e) { Debug.LogError(b.GetType().Name + "." + m.Name + ": " + e.InnerException); }
-		}
-
-		static void Send(MonoBehaviour b, string name, params object[] args)
+		/// <summary>Calls the message if the behaviour has it, with the arguments only where it takes them; an exception is logged.</summary>
+		internal static bool Send(MonoBehaviour b, string name, params object[] args)
 		{
 			var m = Message(b.GetType(), name);
-			if (m != null) Call(b, m, args.Length == 0 ? null : args);
+			if (m == null) return false;
+			try { m.Invoke(b, m.GetParameters().Length == 0 ? null : args); }
+			catch (TargetInvocationException e) { Debug.LogError(b.GetType().Name + "." + m.Name + ": " + e.InnerException); }
+			return true;
 		}
 
 		static bool Live(MonoBehaviour b) { return b.enabled && b.gameObject.activeInHierarchy; }
