@@ -6,11 +6,11 @@ public class RecenterCb :MenuCallback {
 	public override void ReceiveMenuCallback (params string[] info){
 		if (headRef != null) {
 			Debug.Log("headRef");
-			// Skips spawning while a child named "Recenter" exists; the instance's own name must
-			// match for this to hold.
+			// Skips spawning while a child named "Recenter" exists; the instance is given that name.
 			if(headRef.transform.FindChild ("Recenter")==null){
 				Debug.Log ("Recenter != null");
 				GameObject rc=GameObject.Instantiate(recenterPrefa) as GameObject;
+				rc.name="Recenter";
 				Debug.Log ("rc");
 				rc.transform.parent=headRef.transform;
 				// Placed 12 units in front of the head so the countdown follows the view.

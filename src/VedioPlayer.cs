@@ -101,9 +101,10 @@ public class VedioPlayer{
 			nativePlayer.CallStatic ("stop");
 
 			if (nativeTexture != null) {
-				// The id is read from the material, which still holds the texture; only the
-				// reference here is dropped.
+				// The id is read from the material, which still holds the texture; the texture is
+				// then destroyed, as a reload allocates a new one.
 				nativePlayer.CallStatic ("deleteTexture",mVedioMat.mainTexture.GetNativeTextureID());
+				Object.Destroy (nativeTexture);
 				nativeTexture = null;
 			}
 			

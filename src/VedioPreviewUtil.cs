@@ -88,8 +88,11 @@ public class VedioPreviewUtil{
 			count++;	
 		}		
 		fadeIn();
-		// startPosx and endPosx mark the visible window: first icon and at most the third; with an
-		// empty list index 0 throws.
+		// startPosx and endPosx mark the visible window: first icon and at most the third; an empty
+		// list has no window.
+		if (vedioIcons.Length == 0) {
+			return vedioIcons;
+		}
 		startPosx=vedioIcons[0].transform.position.x;
 		int end=System.Math.Min(max_icon_num-1,vedioIcons.Length-1);
 		endPosx=vedioIcons[end].transform.position.x;
@@ -199,7 +202,7 @@ public class VedioPreviewUtil{
 	/// hidden, and curIndex becomes the icon after the last of them.
 	/// </summary>
 	public static void moveLeft(float timeSpan){
-		if (vedioIcons [vedioIcons.Length - 1].transform.position.x <= endPosx) {
+		if (vedioIcons.Length == 0 || vedioIcons [vedioIcons.Length - 1].transform.position.x <= endPosx) {
 						return;
 				}
 		Debug.Log ("moveLeft");
@@ -221,7 +224,7 @@ public class VedioPreviewUtil{
 	/// Mirror of moveLeft, walking from the end so curIndex ends at the leftmost visible icon.
 	/// </summary>
 	public static void moveRight(float timeSpan){
-		if (vedioIcons [0].transform.position.x >= startPosx) {
+		if (vedioIcons.Length == 0 || vedioIcons [0].transform.position.x >= startPosx) {
 						return;
 				}
 		Debug.Log ("moveRight");

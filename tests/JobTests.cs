@@ -67,6 +67,8 @@ public class JobTests
 		Assert.Equal(new[] { -3.9, 0, 3.9 }, x.Select(v => Math.Round(v, 3)));
 		Assert.Single(Lines(output, "preQuad"));
 		Assert.Single(Lines(output, "nextQuad"));
+		output = Run(Folder(), "send nextQuad setToSelectedStatu", "wait 0.1", "send preQuad setToSelectedStatu", "wait 0.1", "show");
+		Assert.Empty(Lines(output, "pvTex"));
 	}
 
 	[Fact]
@@ -153,10 +155,10 @@ public class JobTests
 	{
 		var output = Run(Folder(Five), "send recenter ReceiveMenuCallback", "wait 0.1", "show", "wait 1", "show", "wait 2", "show");
 		var shows = Shows(output);
-		Assert.Equal("Recenter(Clone) (0, 0, 12) text=\"3\"", Lines(shows[0], "Recenter(Clone)").Single());
-		Assert.Equal(new[] { "2" }, Texts(shows[1], "Recenter(Clone)"));
+		Assert.Equal("Recenter (0, 0, 12) text=\"3\"", Lines(shows[0], "Recenter").Single());
+		Assert.Equal(new[] { "2" }, Texts(shows[1], "Recenter"));
 		Assert.Contains("VrHeadTracking: view reset", output);
-		Assert.Empty(Lines(shows[2], "Recenter(Clone)"));
+		Assert.Empty(Lines(shows[2], "Recenter"));
 	}
 
 	[Fact]
