@@ -21,7 +21,7 @@ public class RectLightEffect : MonoBehaviour {
 
 	private void updateTex(){
 		// The light texture tracks whatever the screen currently shows, rebinding only on change.
-		if (screen != null && lightTex != (Texture)screen.GetComponent<Renderer>().material.mainTexture) {
+		if (screen != null && lightTex != screen.GetComponent<Renderer>().material.mainTexture) {
 			lightTex=screen.GetComponent<Renderer>().material.mainTexture;
 			GetComponent<Renderer>().material.SetTexture("_LightTex",lightTex);
 		}

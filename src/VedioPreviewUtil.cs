@@ -79,7 +79,7 @@ public class VedioPreviewUtil{
 				e.GetBaseException();
 			}
 			
-			string showTitle=(string)title.Clone();
+			string showTitle=title;
 			// Titles over 13 characters are cut to 13 and get "..." appended.
 			if(showTitle.Length>MAX_TITLE_LEN){
 				showTitle=showTitle.Substring(0,MAX_TITLE_LEN)+"...";
