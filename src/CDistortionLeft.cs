@@ -144,12 +144,9 @@ public class CDistortionLeft : MonoBehaviour
     /// </summary>
     void OnRenderImage(RenderTexture sourceTexture, RenderTexture destTexture)
     {
-		
-        Material mat = material;
-		
-        if (mat != null)
+        if (material != null)
         {
-			Graphics.Blit( sourceTexture ,destTexture, mat  );			
+			Graphics.Blit( sourceTexture ,destTexture, material  );			
         }
         else
         { 

@@ -245,8 +245,7 @@ public class VedioPreviewUtil{
 	
 	public static byte[] getPVBytesByTitle(string title){
 		initPVUtil();
-		byte[] bytes= previewUtil.CallStatic<byte[]>("getTexByteByTitle",title);
-		return bytes;
+		return previewUtil.CallStatic<byte[]>("getTexByteByTitle",title);
 	}
 	
 	public static int getPVWidthByTitle(string title){
@@ -266,14 +265,12 @@ public class VedioPreviewUtil{
 	
 	public static string[] getVedioTitles(){
 		initPVUtil();
-		string[] titles= previewUtil.CallStatic<string[]>("getVedioTitles");
-		return titles;
+		return previewUtil.CallStatic<string[]>("getVedioTitles");
 	}
 	
 	public int getVedioCount(){
 		initPVUtil();
-		int count= previewUtil.CallStatic<int>("getVedioCount");
-		return count;
+		return previewUtil.CallStatic<int>("getVedioCount");
 	}
 	public static string getVedioPathByTitle(string title){
 		initPVUtil();
