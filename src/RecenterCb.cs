@@ -15,7 +15,7 @@ public class RecenterCb :MenuCallback {
 				rc.transform.parent=headRef.transform;
 				// Placed 12 units in front of the head so the countdown follows the view.
 				rc.transform.localPosition=new Vector3(0,0,12);
-				rc.transform.localRotation=Quaternion.Euler(0,0,0);		
+				rc.transform.localRotation=Quaternion.identity;		
 			}		
 		}
 	}

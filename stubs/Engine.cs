@@ -150,7 +150,7 @@ namespace UnityEngine
 		readonly List<Transform> children = new List<Transform>();
 		Transform parentRef;
 		public Vector3 localPosition;
-		public Quaternion localRotation = Quaternion.Euler(0, 0, 0);
+		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = new Vector3(1, 1, 1);
 
 		public Transform parent

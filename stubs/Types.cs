@@ -31,6 +31,8 @@ namespace UnityEngine
 	{
 		public float x, y, z, w;
 
+		public static Quaternion identity { get { return new Quaternion { w = 1 }; } }
+
 		/// <summary>Rotation by z, then x, then y degrees.</summary>
 		public static Quaternion Euler(float x, float y, float z)
 		{

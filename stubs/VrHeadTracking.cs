@@ -16,7 +16,7 @@ namespace VROne
 
 		public void ResetView()
 		{
-			transform.localRotation = Quaternion.Euler(0, 0, 0);
+			transform.localRotation = Quaternion.identity;
 			Console.WriteLine("VrHeadTracking: view reset to no rotation");
 		}
 	}
