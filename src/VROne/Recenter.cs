@@ -20,7 +20,7 @@ namespace VROne
 			int i = 3;
 			while(i > 0)
 			{
-				text.text = string.Empty + i;
+				text.text = i.ToString();
 				yield return new WaitForSeconds(countDownTime / 3f);
 				-- i;
 			}
